@@ -117,6 +117,7 @@ public class GameManager : MonoBehaviour
 		if(currentStage == GameStages.NotStarted){
 			currentStage = GameStages.Started;
 			generateTiles();
+			GameEventManager.TriggerGameStart();
 			MenuScript.instance.StartGameMenu();
 		}else if(currentStage == GameStages.Started){
 			// Update new active time
@@ -265,6 +266,7 @@ public class GameManager : MonoBehaviour
 
 	void doGameEnd(){
 		currentStage = GameStages.Ended;
+		GameEventManager.TriggerGameOver();
 	}
 
 	/// <summary>
@@ -335,6 +337,20 @@ public class GameManager : MonoBehaviour
 			}
 		}
 	}
+	/// <summary>
+	/// Counts the pairs of tiles that stand in the wrong order by their names 0..14.
+	/// </summary>
+	int countInversions(Transform[] order){
+		int count = 0;
+		for(int i = 0;i<order.Length;i++){
+			for(int j=i+1;j<order.Length;j++){
+				if(int.Parse(order[i].name) > int.Parse(order[j].name)){
+					count++;
+				}
+			}
+		}
+		return count;
+	}
 	void generateTiles(){
 
 		for(int i = 0;i<4;i++){
@@ -351,14 +367,17 @@ public class GameManager : MonoBehaviour
 		while(true){
 			// Random.Range with int arguments excludes the upper bound, so the range is 0..14.
 			int randomNumber = UnityEngine.Random.Range(0,15); //15 exclusive!
-			// Redraws until it hits an unused tile, which yields a random permutation; the result
-			// is not checked for solvability.
+			// Redraws until it hits an unused tile, which yields a random permutation.
 			while(randomQueue.Contains(objTiles[randomNumber])){
 				randomNumber = UnityEngine.Random.Range(0,15);
 			}
 			randomQueue.Enqueue(objTiles[randomNumber]);
 			if(randomQueue.Count == 15){
-				break;
+				// Only deals with an even number of tile pairs in the wrong order can be solved.
+				if(countInversions(randomQueue.ToArray()) % 2 == 0){
+					break;
+				}
+				randomQueue.Clear();
 			}
 		}
 		//Now generate positions
