@@ -49,7 +49,7 @@ public class GameManager : MonoBehaviour
 	private bool isDown=false;
 	private bool isMoving=false;
 	private Vector3 oldMousePos;
-	private Vector3 newPositing;
+	private Vector3 targetPosition;
 	private Transform curTile;
 	float TimeSpent = 0;
 	float RecordTime = 0;
@@ -182,7 +182,7 @@ public class GameManager : MonoBehaviour
 						// The grid is updated as soon as the slide starts, and the animation then
 						// catches up over several frames.
 						gameField [row - 1, col] = curTile;
-						newPositing = curTile.gameObject.transform.position - new Vector3 (0f, 0f, -2f);
+						targetPosition = curTile.gameObject.transform.position - new Vector3 (0f, 0f, -2f);
 						gameField [row, col] = null;
 						isMoving = true;
 					}
@@ -192,7 +192,7 @@ public class GameManager : MonoBehaviour
 					if (row < 3 && gameField [row + 1, col] == null) {
 						curTile = gameField[row,col];
 						gameField[row+1,col] = gameField[row,col];
-						newPositing = curTile.gameObject.transform.position - new Vector3 (0f, 0f, 2f);
+						targetPosition = curTile.gameObject.transform.position - new Vector3 (0f, 0f, 2f);
 						gameField[row,col] = null;
 						isMoving = true;
 					}
@@ -201,7 +201,7 @@ public class GameManager : MonoBehaviour
 					if (col < 3 && gameField [row, col + 1] == null) {
 						curTile = gameField[row,col];
 						gameField[row,col+1] = gameField[row,col];
-						newPositing = curTile.gameObject.transform.position - new Vector3 (-2f, 0f, 0f);
+						targetPosition = curTile.gameObject.transform.position - new Vector3 (-2f, 0f, 0f);
 						gameField[row,col] = null;
 						isMoving = true;
 					}
@@ -210,7 +210,7 @@ public class GameManager : MonoBehaviour
 					if (col > 0 && gameField [row, col - 1] == null) {
 						curTile = gameField[row,col];
 						gameField[row,col-1] = gameField[row,col];
-						newPositing = curTile.gameObject.transform.position - new Vector3 (2f, 0f, 0f);
+						targetPosition = curTile.gameObject.transform.position - new Vector3 (2f, 0f, 0f);
 						gameField[row,col] = null;
 						isMoving = true;
 					}		
@@ -219,7 +219,7 @@ public class GameManager : MonoBehaviour
 		}
 		if (isMoving) {
 			// Moves 13 units per second, so one 2-unit cell takes about 0.15 s.
-			Vector3 newPos = Vector3.MoveTowards(curTile.transform.position,newPositing,Time.deltaTime*13);
+			Vector3 newPos = Vector3.MoveTowards(curTile.transform.position,targetPosition,Time.deltaTime*13);
 			debugText.text = string.Format ("{0}", newPos);
 			if (newPos != curTile.transform.position) {
 				curTile.transform.position = newPos;
