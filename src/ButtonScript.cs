@@ -10,7 +10,7 @@ public class ButtonScript : MonoBehaviour
 	public ButtonTypes ButtonType = ButtonTypes.MainMenu;
 
 	//Animation
-	float ScaleRate = 0.07f;
+	float TargetScale = 0.07f;
 	float ScaleSpeed = 8.01f;
 	private bool isDown = false;
 	private bool IsAnimate = false;
@@ -22,7 +22,7 @@ public class ButtonScript : MonoBehaviour
 		oldScale = transform.localScale.x;
 		// Target scale is 0.02 above the starting scale, so a button at scale 1 animates toward
 		// 1.02.
-		ScaleRate = oldScale + 0.02f;
+		TargetScale = oldScale + 0.02f;
 	}
 
 	void OnMouseUp()
@@ -44,21 +44,21 @@ public class ButtonScript : MonoBehaviour
 	{
 		if(IsAnimate)
 		{
-			Vector3 scale2 = transform.localScale;  
-			scale2.x = Mathf.Lerp (scale2.x, ScaleRate, Time.deltaTime * ScaleSpeed);
-			scale2.y = scale2.x;  
-			scale2.z = scale2.x;  
-			transform.localScale = scale2;
+			Vector3 scale = transform.localScale;  
+			scale.x = Mathf.Lerp (scale.x, TargetScale, Time.deltaTime * ScaleSpeed);
+			scale.y = scale.x;  
+			scale.z = scale.x;  
+			transform.localScale = scale;
 			
 			// Lerp only approaches its target, so the animation ends within 0.005 of it instead of
 			// waiting for an exact match.
-			if(scale2.x >= ScaleRate - 0.005f)
+			if(scale.x >= TargetScale - 0.005f)
 			{
 				IsAnimate = false;
-				scale2.x = oldScale;  
-				scale2.y = scale2.x;  
-				scale2.z = scale2.x;
-				transform.localScale = scale2;
+				scale.x = oldScale;  
+				scale.y = scale.x;  
+				scale.z = scale.x;
+				transform.localScale = scale;
 				
 				// isDown is set again here because DoButtonLogic requires it, and OnMouseUp has
 				// already cleared it.
