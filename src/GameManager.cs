@@ -329,7 +329,7 @@ public class GameManager : MonoBehaviour
 			for(int j = 0;j<4;j++){
 				gameField[k,j] = objTiles[i];
 				// Cell spacing is 2 units: column j sits at x = 2j and row k at z = -2k.
-				gameField[k,j].position = new Vector3(Mathf.Ceil(j*2),0,Mathf.Ceil(k*-2));
+				gameField[k,j].position = new Vector3(j*2,0,k*-2);
 				i++;
 				if(i == 15){
 					return;
@@ -386,7 +386,7 @@ public class GameManager : MonoBehaviour
 				// The queue empties after fifteen cells, so [3,3] stays null as the free cell.
 				if(randomQueue.Count > 0){
 					gameField[i,j] = randomQueue.Dequeue();
-					gameField[i,j].position = new Vector3(Mathf.Ceil(j*2),0,Mathf.Ceil(i*-2));
+					gameField[i,j].position = new Vector3(j*2,0,i*-2);
 				}
 			}
 		}

@@ -34,7 +34,6 @@ namespace UnityEngine {
 	public static class Mathf {
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Math.Clamp(t, 0f, 1f); }
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 	}
 
 	public static class Time {
