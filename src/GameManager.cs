@@ -24,10 +24,6 @@ public static class GameEventManager{
 
 public class GameManager : MonoBehaviour
 {
-	/// <summary>
-	/// currentStage is static, so buttons and the menu can change it without holding a reference to
-	/// this object.
-	/// </summary>
 	public enum GameStages{ NotStarted=0, Started, Ended, Paused };
 	public Transform[] tiles;
 	public GUIText debugText;
@@ -35,6 +31,10 @@ public class GameManager : MonoBehaviour
 	public TextMesh recordCounter;
 	public TextMesh recordWord;
 	public bool IsDebug;
+	/// <summary>
+	/// currentStage is static, so buttons and the menu can change it without holding a reference to
+	/// this object.
+	/// </summary>
 	public static GameStages currentStage;
 	public bool GameEndTest = false;
 	/// <summary>
@@ -101,7 +101,7 @@ public class GameManager : MonoBehaviour
 		if(Input.GetKeyDown("escape")){
 			if(currentStage == GameStages.Paused){
 				// Show game objects on UI
-				//If we were puased, go back to started, back to where we were
+				//If we were paused, go back to started, back to where we were
 				MenuScript.instance.StartGameMenu();
 				currentStage = GameStages.Started;
 			}else if(currentStage == GameStages.Ended){
@@ -162,10 +162,10 @@ public class GameManager : MonoBehaviour
 				//UP
 				dir = 1;
 			} else if (delta.y < 0 && Mathf.Abs (delta.y) > Mathf.Abs (delta.x)) {
-				//DONW
+				//DOWN
 				dir = 3;
 			} else if (delta.x > 0 && Mathf.Abs (delta.x) > Mathf.Abs (delta.y)) {
-				//RIFHT
+				//RIGHT
 				dir = 2;
 			} else if (delta.x < 0 && Mathf.Abs (delta.x) > Mathf.Abs (delta.y)) {
 				//LEFT
@@ -187,7 +187,7 @@ public class GameManager : MonoBehaviour
 						isMoving = true;
 					}
 				}
-				//DONW
+				//DOWN
 				if (dir == 3) {
 					if (row < 3 && gameField [row + 1, col] == null) {
 						curTile = gameField[row,col];
@@ -197,7 +197,7 @@ public class GameManager : MonoBehaviour
 						isMoving = true;
 					}
 				} else if (dir == 2) {
-					//RIFHT
+					//RIGHT
 					if (col < 3 && gameField [row, col + 1] == null) {
 						curTile = gameField[row,col];
 						gameField[row,col+1] = gameField[row,col];
